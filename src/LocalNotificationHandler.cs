@@ -1,0 +1,122 @@
+using System;
+
+
+
+using UnityEngine;
+
+using Assets.SimpleAndroidNotifications;
+
+
+
+public class LocalNotificationHandler : MonoBehaviour {
+
+    public GameObject ComeBack;
+
+    // Use this for initialization
+
+    void Start () {
+
+        // Counts game launches; the first launch is the value 1.
+        PlayerPrefs.SetInt ("GameNo_New", PlayerPrefs.GetInt ("GameNo_New", 0) + 1);
+
+        DateTime N_T_DT;
+
+        // A missing key falls back to a far-future date, so on first launch the gift is not yet
+        // due; a failed parse leaves DateTime.MinValue, which makes it due.
+        DateTime.TryParse (PlayerPrefs.GetString ("NextGift_DateTime", "3/12/2217 10:17:03 PM"), out N_T_DT);
+
+        if (DateTime.Now > N_T_DT) {
+
+            ComeBack.SetActive (true);
+
+            SetNotificationAlarm ();
+
+        } else {
+
+            // On the very first launch, sets Unlockable_0 and schedules the first reminder.
+            if (PlayerPrefs.GetInt ("GameNo_New", 0) == 1) {
+
+                PlayerPrefs.SetInt ("Unlockable_0", 2);
+
+                SetNotificationAlarm ();
+
+            }
+
+        }
+
+    }
+
+
+
+
+
+
+
+    public void SetNotificationAlarm()
+
+    {
+
+        sendNotificationFinal ();
+
+        DateTime D1 = System.DateTime.Now;
+
+        // Stores the next gift time 23 hours ahead, matching the notification delay; stored with
+        // the current culture's format.
+        DateTime D2 = D1 + TimeSpan.FromHours (23);
+
+        PlayerPrefs.SetString ("NextGift_DateTime", D2.ToString ());
+
+    }
+
+    void sendNotificationFinal(){
+
+        // Clears earlier reminders so only one pending gift notification exists.
+        NotificationManager.CancelAll ();
+
+        bool sound = PlayerPrefs.GetInt ("Notif_Sound", 1) == 1 ? true : false;
+
+        bool vib = PlayerPrefs.GetInt ("Notif_Vib", 1) == 1 ? true : false;
+
+        bool sound2 = PlayerPrefs.GetInt ("Notif_Enabled", 1) == 1 ? true : false;
+
+        var notificationParams = new NotificationParams
+
+            {
+
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+
+                Delay = TimeSpan.FromHours(23),
+
+                Title = "Free Daily Gift  30 $",
+
+                Message = "play and recive your daily gift  : )",
+
+                Ticker = "Free Gift - Horde",
+
+                Sound = sound,
+
+                Vibrate = vib,
+
+                Light = true,
+
+                SmallIcon = NotificationIcon.Star,
+
+                SmallIconColor = new Color(0, 0.5f, 0),
+
+                LargeIcon = "app_icon"
+
+            };
+
+        // Notif_Enabled gates sending entirely; sound and vibration flags only shape the
+        // notification.
+        if (sound2)
+
+        {
+
+            NotificationManager.SendCustom (notificationParams); 
+
+        }
+
+    }
+
+}
