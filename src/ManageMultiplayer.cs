@@ -193,6 +193,7 @@ public class ManageMultiplayer : TNBehaviour
 		GameObject.Find("Fader").GetComponent<Animator>().SetBool("ManualFade" , false);
 		
 		MyPlayer.GetComponent<PlayerScript_Multiplayer>().SetMod();
+		foreach(PlayersAliveBoard b in FindObjectsOfType(typeof(PlayersAliveBoard))) b.FirstRefresh();
 		if(Me)
 		{
 			// Clients take the host's mode through this saved call; their own stored "GameMode" is

@@ -25,6 +25,7 @@ public class Scorpion_Multiplayer : TNBehaviour
     void Start()
     {
         rb = GetComponent<Rigidbody2D>();
+        Me = tno.isMine;
         if (tno.isMine)
         {
             mgr = GameObject.FindGameObjectWithTag("Local_Manager").GetComponent<ManageMultiplayer>();
@@ -67,7 +68,7 @@ public class Scorpion_Multiplayer : TNBehaviour
     }
     void Update()
     {
-        // Me is never assigned, so this turn-to-face block stays disabled.
+        // Only the owner turns to face its target.
         if (Me)
         {
             Vector3 difference = PlayerTransform.position - transform.position;

@@ -59,7 +59,7 @@ public class MultiplayerTests : Play, IDisposable
     }
 
     // Runs frames here on the wall clock, the other player's too, until cond holds or the time is up.
-    bool Until(Func<bool> cond, float seconds = 30)
+    new bool Until(Func<bool> cond, float seconds = 30)
     {
         for (int f = 0; !cond() && f < seconds * 50; f++)
         {
@@ -92,7 +92,8 @@ public class MultiplayerTests : Play, IDisposable
     void ToMatch()
     {
         Do("click DoneBtn");
-        Assert.True(Until(() => Engine.LoadedScene == "Horde_MP" && Manager.AlivePlayers.Length == 2 && Seen.Contains("Gamemode :")));
+        Assert.True(Until(() => Engine.LoadedScene == "Horde_MP" && Manager.AlivePlayers.Length == 2
+            && Printed.Contains("Gamemode :") && Seen.Contains("Gamemode :")));
     }
 
     void BothReady()
@@ -118,6 +119,9 @@ public class MultiplayerTests : Play, IDisposable
     {
         Lobby();
         ToMatch();
+        // The alive-players board has a slot with a look for each of the two, the others empty.
+        Assert.NotNull(Get<Image>("Alive1").sprite);
+        Assert.Equal(Color.clear, Get<Image>("Alive2").color);
         // The other player drags its player; its copy here follows.
         GameObject them = Manager.AlivePlayers.First(p => !p.GetComponent<TNObject>().isMine);
         Tell("touch 2 2.6", "wait 0.3", "touch 1 0", "wait 1", "release");

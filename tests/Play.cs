@@ -21,7 +21,7 @@ public abstract class Play : IDisposable
     protected Play()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid()));
-        Environment.SetEnvironmentVariable("WWW_HOST", null);
+        Environment.SetEnvironmentVariable("WWW_HOST", "http://127.0.0.1:9");
         Environment.SetEnvironmentVariable("UTIME_URL", null);
         Console.SetOut(Out);
         Engine.Reset();

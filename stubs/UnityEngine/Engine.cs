@@ -46,6 +46,7 @@ namespace UnityEngine
             Time.Reset();
             fixedTime = 0;
             Input.Reset();
+            CnControls.CnInputManager.SetAxis(0, 0);
             AudioListener.volume = 1;
             PlayerPrefs.Load();
         }
