@@ -71,8 +71,6 @@ class GameServer
 	{
 		public int id;
 		public bool closed;
-		public string level;
-		public long levelTime;
 		public System.Collections.Generic.List<Client> members = new();
 		public System.Collections.Generic.List<Created> created = new();
 		public System.Collections.Generic.List<(string key, int obj, byte[] pkt)> saved = new();
@@ -218,12 +216,9 @@ class GameServer
 			{
 				string level = r.ReadString();
 				byte[] pkt = Wire.Frame(Packet.LoadLevel, w => w.Write(level));
-				long now = Environment.TickCount64;
 				if (ch == null) { Send(c, pkt); break; }
-				// Several players asking for the same level at once (a restart for everyone) load it once.
-				if (ch.level == level && now - ch.levelTime < 1500) break;
-				ch.level = level;
-				ch.levelTime = now;
+				// The channel's host loads it for everyone (in a restart every player asks).
+				if (ch.members[0] != c) break;
 				ch.created.Clear();
 				ch.saved.Clear();
 				SendAll(ch, pkt);

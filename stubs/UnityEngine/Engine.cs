@@ -79,7 +79,7 @@ namespace UnityEngine
             foreach (Transform c in go.transform.children.ToList()) Awaken(c.gameObject);
         }
 
-        internal static void StopCoroutines(GameObject go)
+        internal static void StopCoroutines()
         {
             coroutines.RemoveAll(c => !c.owner.gameObject.activeInHierarchy);
         }

@@ -68,7 +68,7 @@ namespace UnityEngine
             if (active == value) return;
             active = value;
             if (value) Engine.Awaken(this);
-            else Engine.StopCoroutines(this);
+            else Engine.StopCoroutines();
         }
 
         public Component AddComponent(Type t)
