@@ -32,9 +32,7 @@ public class List<T> : IEnumerable<T>
 	}
 
 	public int IndexOf(T item) => System.Array.IndexOf(buffer, item, 0, size);
-	public bool Contains(T item) => IndexOf(item) >= 0;
 	public void Clear() { System.Array.Clear(buffer, 0, size); size = 0; }
-	public T[] ToArray() => buffer[..size];
 
 	public IEnumerator<T> GetEnumerator() { for (int i = 0; i < size; i++) yield return buffer[i]; }
 	System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -68,7 +66,5 @@ public class ServerList
 	{
 		for (int i = list.size; i-- > 0; ) if (list[i].recordTime < before) list.RemoveAt(i);
 	}
-
-	public void Clear() => list.Clear();
 }
 }

@@ -31,9 +31,7 @@ public static class TNManager
 	// The other players in this channel.
 	public static List<Player> players { get; } = new List<Player>();
 	public static int playerID => player.id;
-	public static bool isConnected => mConnected;
 	public static bool isInChannel => mChannel >= 0;
-	public static int channelID => mChannel;
 	internal static int hostID => mHost;
 	public static bool isHosting => !mConnected || mHost == player.id;
 

@@ -137,7 +137,6 @@ namespace UnityEngine
     public partial class Light : Behaviour
     {
         public float intensity = 1;
-        public Color color = Color.white;
     }
 
     public struct LayerMask

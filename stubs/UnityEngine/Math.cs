@@ -69,17 +69,6 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Enough for the 2D rotations the game uses: the angle about z.
-                Vector3 r = this * Vector3.right;
-                float zr = Mathf.Atan2(r.y, r.x) * Mathf.Rad2Deg;
-                return new Vector3(0, 0, zr < 0 ? zr + 360 : zr);
-            }
-        }
-
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             from = from.normalized; to = to.normalized;
@@ -121,8 +110,6 @@ namespace UnityEngine
             Vector3 t = 2 * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => $"{eulerAngles.z:0.0}deg";
     }
 
     public struct Matrix4x4
@@ -168,8 +155,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static float value => (float)rng.NextDouble();

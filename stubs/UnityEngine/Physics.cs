@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public partial class Collider2D : Behaviour
     {
-        public Vector2 offset;
         internal virtual float Radius => 0.5f;
 
         public Rigidbody2D attachedRigidbody
@@ -40,7 +39,7 @@ namespace UnityEngine
             }
         }
 
-        internal Vector2 Center => transform.position + (Vector3)offset;
+        internal Vector2 Center => transform.position;
         internal float WorldRadius { get { Vector3 s = transform.lossyScale; return Radius * System.Math.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
         internal bool Overlaps(Collider2D o) => (Center - o.Center).magnitude < WorldRadius + o.WorldRadius;
         internal bool Contains(Vector2 p) => (Center - p).magnitude <= WorldRadius;
