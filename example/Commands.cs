@@ -40,7 +40,9 @@ public static class Commands
     {
         string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return true;
-        GameObject named = w.Length > 1 ? Engine.Named(w[0] == "show" || w[0] == "tap" || w[0] == "click" ? line.Trim().Substring(w[0].Length).Trim() : w[1]) : null;
+        // show, tap and click take the rest of the line as the name, which may hold spaces.
+        string name = w.Length < 2 ? null : w[0] == "show" || w[0] == "tap" || w[0] == "click" ? line.Trim().Substring(w[0].Length).Trim() : w[1];
+        GameObject named = name == null ? null : Engine.Named(name);
         switch (w[0])
         {
             case "quit": return false;
@@ -53,7 +55,7 @@ public static class Commands
                 Frame();
                 break;
             case "tap":
-                if (named == null || !named.activeInHierarchy) { Console.WriteLine("[tap] no active " + w[1]); break; }
+                if (named == null || !named.activeInHierarchy) { Console.WriteLine("[tap] no active " + name); break; }
                 Input.Touch(Screen(named.transform.position));
                 Frame();
                 Input.Release();
@@ -64,7 +66,7 @@ public static class Commands
             case "release": Input.Release(); break;
             case "click":
                 Button b = named?.GetComponent<Button>();
-                if (b == null || !named.activeInHierarchy || !b.interactable) { Console.WriteLine("[click] " + w[1] + " is not an active button"); break; }
+                if (b == null || !named.activeInHierarchy || !b.interactable) { Console.WriteLine("[click] " + name + " is not an active button"); break; }
                 try { b.onClick.Invoke(); } catch (Exception e) { Console.WriteLine("ERROR " + e.Message); }
                 Frame();
                 break;
@@ -75,7 +77,7 @@ public static class Commands
                 string[] v = w[2].Split(' ');
                 Input.acceleration = new Vector3(F(w[1]), F(v[0]), F(v[1]));
                 break;
-            case "show": Console.WriteLine(named == null ? w[1] + " not found" : Show(named)); break;
+            case "show": Console.WriteLine(named == null ? name + " not found" : Show(named)); break;
             case "prefs": foreach (string p in PlayerPrefs.All()) Console.WriteLine(p); break;
             default: Console.WriteLine("unknown command: " + w[0]); break;
         }

@@ -275,10 +275,8 @@ public static class TNServerInstance
 	static UdpLobbyServer mLobby;
 	static string mName = "Game Server";
 
-	public static bool isActive => mGame != null;
 	public static bool isLocal => mGame != null;
 	public static int listeningPort => mGame == null ? 0 : mGame.port;
-	public static int playerCount => mGame == null ? 0 : mGame.playerCount;
 
 	// The name the lobby shows; a new server starts as "Game Server".
 	public static string serverName

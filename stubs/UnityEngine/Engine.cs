@@ -274,14 +274,15 @@ namespace UnityEngine
 
         static void Triggers()
         {
-            var cols = Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
+            var cols = Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>())
+                .Where(c => c.enabled).Select(c => (c, body: c.attachedRigidbody)).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
-                    Collider2D a = cols[i], b = cols[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (a.gameObject == b.gameObject || (ra == null && rb == null) || ra == rb || !a.Overlaps(b)) continue;
+                    Collider2D a = cols[i].c, b = cols[j].c;
+                    // Colliders of one body, or both without a body, never trigger.
+                    if (a.gameObject == b.gameObject || cols[i].body == cols[j].body || !a.Overlaps(b)) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     foreach (MonoBehaviour s in a.gameObject.components.OfType<MonoBehaviour>().ToList()) Call(s, "OnTriggerEnter2D", b);
