@@ -33,7 +33,18 @@ public class PlayersAliveBoard : MonoBehaviour {
 	}
 
 	public void AlivePlayerRefresh(){
-
+		for (int a = 0; a < transform.childCount; a++)
+		{
+			// The first slots hold the players still alive, then one for each fallen player.
+			if(a < mng.AlivePlayers.Length){
+				transform.GetChild(a).GetComponent<UnityEngine.UI.Image>().color = AliveCol;
+			}else if(a < TNManager.players.Count + 1){
+				transform.GetChild(a).GetComponent<UnityEngine.UI.Image>().color = DeadCol;
+			}else{
+				transform.GetChild(a).GetComponent<UnityEngine.UI.Image>().color = Color.clear;
+			}
+		}
+		setMod();
 	}
 
 	void setMod(){

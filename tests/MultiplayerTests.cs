@@ -151,6 +151,11 @@ public class MultiplayerTests : Play, IDisposable
         BothReady();
         // This player is hit at once, as an enemy's touch does; the other one is left.
         Manager.MyPlayer.GetComponent<TNObject>().Send(16, Target.AllSaved, false);
+        Assert.True(Until(() => Get<Image>("Alive1").color.Equals(Color.grey), 10));
+        Assert.Equal(Color.white, Get<Image>("Alive0").color);
+        // The other screen shows the same: the fallen player's slot in DeadCol.
+        Tell("show Alive1");
+        Assert.True(Until(() => Regex.IsMatch(Seen, @"Alive1 active=True .*color=RGBA\(0\.50, 0\.50, 0\.50"), 10));
         Assert.True(Until(() => Obj("FinalUi").activeSelf && Seen.Contains("Game Over"), 60));
 
         Assert.False(Obj("VictoryTxt").activeSelf);
@@ -163,6 +168,16 @@ public class MultiplayerTests : Play, IDisposable
         Assert.Equal(500, Int("BestScore_Mult_0"));
         Assert.Equal(mine.ToString(), Get<Text>("BestScore").text);
         Assert.Equal("500", SeenText("BestScore"));
+
+        // The back key asks before leaving the match: Cancel stays, Okay goes back to horde.
+        int errors = Count("ERROR");
+        Do("key Escape");
+        Assert.True(Obj("ExitDialog").activeSelf);
+        Do("click Cancel");
+        Assert.False(Obj("ExitDialog").activeSelf);
+        Do("key Escape", "click Okay");
+        Assert.True(Until(() => Engine.LoadedScene == "horde", 5));
+        Assert.Equal(errors, Count("ERROR"));
     }
 
     [Fact]

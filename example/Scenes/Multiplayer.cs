@@ -50,6 +50,12 @@ public static partial class Scenes
         oms.MultiplayerHelpPanel = Panel("MultiplayerHelpPanel", canvas);
         Button("_Btn_Help_Close", oms.MultiplayerHelpPanel.transform, oms._Btn_Help_Close, "OK");
 
+        ExitDialog(canvas);
+    }
+
+    // OfflineMultiplayerScript's back key opens _MpExit's child 0, with Cancel and Okay as its children 0 and 1.
+    static void ExitDialog(Transform canvas)
+    {
         Transform dialog = Panel("ExitDialog", Obj("_MpExit", canvas, 0, 0, true).transform, false).transform;
         Button("Cancel", dialog, null, "Cancel");
         Button("Okay", dialog, null, "Okay");
@@ -67,6 +73,7 @@ public static partial class Scenes
         music.AddComponent<AudioSource>();
         Add<MusicManager>(music, mm => { mm.ttl1 = 0.01f; mm.ttl2 = 0.005f; });
         Transform canvas = Canvas().transform;
+        ExitDialog(canvas);
 
         GameObject go = Obj("Local_Manager");
         go.tag = "Local_Manager";
