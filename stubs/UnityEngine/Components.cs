@@ -127,7 +127,10 @@ namespace UnityEngine
 
     public partial class AudioSource : Behaviour
     {
-        public float volume = 1, pitch = 1;
+        float level = 1;
+        // Unity keeps the volume within 0..1.
+        public float volume { get => level; set => level = Mathf.Clamp01(value); }
+        public float pitch = 1;
         public bool isPlaying;
         public void Play() => isPlaying = true;
     }

@@ -245,8 +245,9 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance();
-            try { FrameStarted?.Invoke(); } catch (Exception e) { Console.WriteLine("ERROR " + e.Message); }
+            // As in Unity, pending Starts run before the frame's first Update, where TNManager reads its packets.
             foreach (MonoBehaviour b in Running().Where(b => !b.started)) { b.started = true; Call(b, "Start"); }
+            try { FrameStarted?.Invoke(); } catch (Exception e) { Console.WriteLine("ERROR " + e.Message); }
             fixedTime += Time.deltaTime;
             while (fixedTime >= Time.fixedDeltaTime - 1e-6f)
             {
