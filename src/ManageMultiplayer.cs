@@ -421,7 +421,6 @@ public class ManageMultiplayer : TNBehaviour
 	public void GetAllPlayersInScene()
 	{
 		AlivePlayers = GameObject.FindGameObjectsWithTag("MP_Player");
-		foreach(PlayersAliveBoard b in FindObjectsOfType(typeof(PlayersAliveBoard))) b.AlivePlayerRefresh();
 		foreach(GameObject Each in AlivePlayers)
 		{
 			// The first light's intensity is taken once as the base; later calls divide that base,
