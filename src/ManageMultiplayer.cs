@@ -352,7 +352,8 @@ public class ManageMultiplayer : TNBehaviour
 			{
 				StartCoroutine (SpawnEnemy());
 				StartCoroutine (waves());
-				StartCoroutine (respawnPickupSpawnClock());
+				// Respawn pickups are co-op only, as in SpawnPickup.
+				if(GameMode == 0) StartCoroutine (respawnPickupSpawnClock());
 			}
 		}
 

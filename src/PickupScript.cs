@@ -41,9 +41,9 @@ public class PickupScript : MonoBehaviour
                     Destroy(gameObject);
                     break;
                 case 3:
-                    // Slow motion keeps the object alive, hidden and non-colliding, since its
-                    // coroutine must finish to restore time.
-                    StartCoroutine(SlowMow(6f));
+                    // Slow motion hides the object and stops its collisions; its coroutine runs on
+                    // the music player, so the 25 s self-destruct can't end it before time is back.
+                    GameObject.Find("MusicPlayer").GetComponent<MusicManager>().StartCoroutine(SlowMow(6f));
                     break;
                 case 4:
                     Instantiate(Shield_Prefab, transform.position, Quaternion.identity);
@@ -78,7 +78,7 @@ public class PickupScript : MonoBehaviour
         // The 6 seconds are scaled time, so real duration runs about 12 seconds.
         Time.timeScale = 1;
         Time.fixedDeltaTime = 0.02f;
-        Destroy(gameObject);
+        if (this != null) Destroy(gameObject);
     }
 
 }

@@ -148,7 +148,10 @@ public class MultiplayerTests : Play, IDisposable
         PlayerPrefs.SetInt("BestScore_Mult_0", 500);
         Lobby(elimination: true, otherPrefs: "BestScore_Mult_1\ti\t500\n");
         ToMatch();
+        // Enemies stand still until the respawn check below, so the other one is alive then.
+        Manager.EnemySpeed = 0;
         BothReady();
+        float started = Time.time;
         // This player is hit at once, as an enemy's touch does; the other one is left.
         Manager.MyPlayer.GetComponent<TNObject>().Send(16, Target.AllSaved, false);
         Assert.True(Until(() => Get<Image>("Alive1").color.Equals(Color.grey), 10));
@@ -156,6 +159,10 @@ public class MultiplayerTests : Play, IDisposable
         // The other screen shows the same: the fallen player's slot in DeadCol.
         Tell("show Alive1");
         Assert.True(Until(() => Regex.IsMatch(Seen, @"Alive1 active=True .*color=RGBA\(0\.50, 0\.50, 0\.50"), 10));
+        // No respawn pickup in elimination, where co-op has one every 20 s.
+        Until(() => Time.time > started + 21, 25);
+        Assert.Null(Obj("Pickup_MP_5"));
+        Manager.EnemySpeed = 0.45f;
         Assert.True(Until(() => Obj("FinalUi").activeSelf && Seen.Contains("Game Over"), 60));
 
         Assert.False(Obj("VictoryTxt").activeSelf);

@@ -164,6 +164,20 @@ public class RunTests : Play
     }
 
     [Fact]
+    public void SlowMotionTakenLateInThePickupsLifeStillEnds()
+    {
+        Start("horde");
+        GameObject pickup = Spawn("Pickup_SlowMo", 3, 3);
+        Do("wait 20");
+        pickup.transform.position = Vector3.zero;
+        Do("wait 12.5");
+        Assert.True(pickup == null);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
+        Assert.False(Camera.main.GetComponent<MotionBlur>().enabled);
+    }
+
+    [Fact]
     public void TheShieldFollowsThePlayerForTenSeconds()
     {
         Start("horde");
