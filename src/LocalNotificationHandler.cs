@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 
 
@@ -22,8 +23,9 @@ public class LocalNotificationHandler : MonoBehaviour {
         DateTime N_T_DT;
 
         // A missing key falls back to a far-future date, so on first launch the gift is not yet
-        // due; a failed parse leaves DateTime.MinValue, which makes it due.
-        DateTime.TryParse (PlayerPrefs.GetString ("NextGift_DateTime", "3/12/2217 10:17:03 PM"), out N_T_DT);
+        // due; a failed parse leaves DateTime.MinValue, which makes it due. The invariant culture
+        // reads the default and the stored time alike on every device.
+        DateTime.TryParse (PlayerPrefs.GetString ("NextGift_DateTime", "3/12/2217 10:17:03 PM"), CultureInfo.InvariantCulture, DateTimeStyles.None, out N_T_DT);
 
         if (DateTime.Now > N_T_DT) {
 
@@ -61,10 +63,10 @@ public class LocalNotificationHandler : MonoBehaviour {
         DateTime D1 = System.DateTime.Now;
 
         // Stores the next gift time 23 hours ahead, matching the notification delay; stored with
-        // the current culture's format.
+        // the invariant culture's format.
         DateTime D2 = D1 + TimeSpan.FromHours (23);
 
-        PlayerPrefs.SetString ("NextGift_DateTime", D2.ToString ());
+        PlayerPrefs.SetString ("NextGift_DateTime", D2.ToString (CultureInfo.InvariantCulture));
 
     }
 

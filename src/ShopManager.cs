@@ -279,9 +279,9 @@ public class ShopManager : MonoBehaviour {
             if (PlayerPrefs.GetString("EnoughDate", "0") != time.Date.ToString("dd/MM/yyyy"))
             {
 
-                // A day that differs from EnoughDatePrev resets the count. The default equals
-                // today, so a missing key causes no reset.
-                if (PlayerPrefs.GetString("EnoughDatePrev", todaysDate.ToString("dd/MM/yyyy")) != time.Date.ToString("dd/MM/yyyy"))
+                // A day that differs from EnoughDatePrev, or none kept yet, resets the count and
+                // keeps today as the count's day.
+                if (PlayerPrefs.GetString("EnoughDatePrev", "0") != time.Date.ToString("dd/MM/yyyy"))
                 {
                     PlayerPrefs.SetInt("AdsFromShopCount", 0);
                     PlayerPrefs.SetString("EnoughDatePrev", time.Date.ToString("dd/MM/yyyy"));

@@ -1,6 +1,7 @@
 // Jobs 4, 5, 8, 9, 10, 11 and 14: settings, sound, ads and remote config, leaderboards, first run and
 // prompts, the daily gift notification and the player name.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -190,10 +191,13 @@ public class MenuTests : Play
     [Fact]
     public void TheFirstLaunchSelectsSkinZeroAndSchedulesTheGiftReminder()
     {
-        Start("horde");
+        // On a device whose calendar is not the Gregorian one.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        try { Start("horde"); } finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal(2, Int("Unlockable_0"));
         Assert.Contains("[notification] in 23:00:00: Free Daily Gift  30 $ (sound, vibrate)", Printed);
-        Assert.InRange(DateTime.Parse(PlayerPrefs.GetString("NextGift_DateTime")), DateTime.Now.AddHours(22.9), DateTime.Now.AddHours(23));
+        Assert.InRange(DateTime.Parse(PlayerPrefs.GetString("NextGift_DateTime"), CultureInfo.InvariantCulture), DateTime.Now.AddHours(22.9), DateTime.Now.AddHours(23));
         Assert.False(Obj("ComeBack").activeSelf);
     }
 
@@ -207,7 +211,7 @@ public class MenuTests : Play
     [Fact]
     public void TheComeBackPanelGivesTheDailyGiftWhenItIsDue()
     {
-        PlayerPrefs.SetString("NextGift_DateTime", DateTime.Now.AddMinutes(-1).ToString());
+        PlayerPrefs.SetString("NextGift_DateTime", DateTime.Now.AddMinutes(-1).ToString(CultureInfo.InvariantCulture));
         Start("horde", "GameNo_New=3");
         Assert.True(Obj("ComeBack").activeSelf);
         Do("click OpenGiftButton", "click DailyGift_ThankYouButton");

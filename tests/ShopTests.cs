@@ -87,6 +87,18 @@ public class ShopTests : Play
     }
 
     [Fact]
+    public void AdsCountedOnAnEarlierDayDoNotCountToday()
+    {
+        Environment.SetEnvironmentVariable("UTIME_URL", Web + "/adsCount");
+        PlayerPrefs.SetInt("AdsFromShopCount", 8);
+        Start("Shop");
+        Do("click _Btn_FreeMoney");
+        Assert.True(Answered(() => Get<Button>("_Btn_FreeMoney_ShowAd").interactable));
+        Assert.Equal(0, Int("AdsFromShopCount"));
+        Assert.Equal(DateTime.UtcNow.ToString("dd/MM/yyyy"), PlayerPrefs.GetString("EnoughDatePrev"));
+    }
+
+    [Fact]
     public void FreeMoneyNeedsAConnection()
     {
         Start("Shop");
