@@ -26,7 +26,8 @@ public class Pickup_Multiplayer : TNBehaviour {
 
         rb.angularVelocity = 250;
 
-		StartCoroutine(SyncClock());
+		// Only the owner syncs, as the player, enemies and poison do.
+		if(tno.isMine) StartCoroutine(SyncClock());
 	}
 
 	IEnumerator SyncClock(){

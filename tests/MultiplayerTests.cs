@@ -159,8 +159,15 @@ public class MultiplayerTests : Play, IDisposable
         // The other screen shows the same: the fallen player's slot in DeadCol.
         Tell("show Alive1");
         Assert.True(Until(() => Regex.IsMatch(Seen, @"Alive1 active=True .*color=RGBA\(0\.50, 0\.50, 0\.50"), 10));
+        // A pickup moves on its owner's physics alone, 0.02 a frame at speed 1: the other screen's
+        // copy never moves it.
+        TNManager.Instantiate(0, "PickupObject", "Pickup_MP_1", false, new Vector3(-8, -8, 0), new Vector2(1, 0));
+        Assert.True(Until(() => Obj("Pickup_MP_1") != null, 5));
+        Transform pickup = Obj("Pickup_MP_1").transform;
+        float x = pickup.position.x, jump = 0;
         // No respawn pickup in elimination, where co-op has one every 20 s.
-        Until(() => Time.time > started + 21, 25);
+        Until(() => { jump = Math.Max(jump, Math.Abs(pickup.position.x - x)); x = pickup.position.x; return Time.time > started + 21; }, 25);
+        Assert.InRange(jump, 0.01f, 0.03f);
         Assert.Null(Obj("Pickup_MP_5"));
         Manager.EnemySpeed = 0.45f;
         Assert.True(Until(() => Obj("FinalUi").activeSelf && Seen.Contains("Game Over"), 60));
