@@ -280,7 +280,7 @@ public class ManagerScript : MonoBehaviour
             runonce = true;
         }
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (Input.GetKeyDown(KeyCode.Space) && !Started)
         {
             PlayButton();
         }

@@ -128,8 +128,9 @@ public class OfflineMultiplayerScript : TNEventReceiver {
 			canvasExit.transform.GetChild(0).gameObject.SetActive (true);
 			var btnCancel = canvasExit.transform.GetChild(0).GetChild(0).GetComponent<Button> ();
 			var btnOkay = canvasExit.transform.GetChild(0).GetChild(1).GetComponent<Button> ();
-			// A new listener is added every time the dialog opens, so after three openings one
-			// click runs its handler three times.
+			// Listeners from an earlier opening are dropped, so one click runs each handler once.
+			btnCancel.onClick.RemoveAllListeners();
+			btnOkay.onClick.RemoveAllListeners();
 			btnCancel.onClick.AddListener(()=>{_Btn_Cancel_ExitMultiplayer(canvasExit);});
 			btnOkay.onClick.AddListener(()=>{_Btn_Okay_ExitMultiplayer();});
 		}

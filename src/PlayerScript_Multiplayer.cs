@@ -96,8 +96,9 @@ public class PlayerScript_Multiplayer : TNBehaviour {
 			StartCoroutine(EnableColliders());
 		}else{
 			// Remote copies never collide locally, so each hit is detected only by the owning
-			// client.
+			// client; they stay where they appeared until the first sync.
 			SetAllCollidersStatus(false);
+			correctedPos = transform.position;
 		}
 
 		calibrateAccelerometer();
@@ -198,7 +199,7 @@ public class PlayerScript_Multiplayer : TNBehaviour {
 			transform.position = Vector3.Lerp(transform.position,correctedPos, Time.deltaTime * 10);
 		}
 
-		if(Input.GetKeyDown(KeyCode.C)){
+		if(Me && Input.GetKeyDown(KeyCode.C)){
 			StartCoroutine(EnableColliders());
 		}
 	}

@@ -23,6 +23,9 @@ public class Poison_Multiplayer : TNBehaviour
     void Start()
     {
         Me = tno.isMine;
+        // Remote copies stay where they appeared until the first sync.
+        CorrectedPos = transform.position;
+        CorrectdRot = transform.rotation;
         if (Me)
         {
             rb = GetComponent<Rigidbody2D>();

@@ -54,6 +54,8 @@ public class ScorpionScript : MonoBehaviour {
 
 	void Update () {
 
+		// Once the player is gone the scorpion keeps its heading.
+		if (PlayerTransform == null) return;
 		Vector3 dir = PlayerTransform.position - transform.position;
 		dir.Normalize ();
 		float rot = Mathf.Atan2 (dir.y, dir.x) * Mathf.Rad2Deg;
@@ -67,7 +69,9 @@ public class ScorpionScript : MonoBehaviour {
 	}
 
 	void OnDestroy () {
-		// Drops one random pickup that carries this body's velocity. Pickups must not be empty.
+		// Drops one random pickup that carries this body's velocity, unless its scene is closing.
+		// Pickups must not be empty.
+		if (!gameObject.scene.isLoaded) return;
 		GameObject Pic = Instantiate (Pickups [Random.Range (0, Pickups.Length)], transform.position, Quaternion.identity) as GameObject;
 		Pic.GetComponent<Rigidbody2D> ().velocity = rb.velocity;
 	}

@@ -68,8 +68,8 @@ public class Scorpion_Multiplayer : TNBehaviour
     }
     void Update()
     {
-        // Only the owner turns to face its target.
-        if (Me)
+        // Only the owner turns to face its target, while that target is there.
+        if (Me && PlayerTransform != null)
         {
             Vector3 difference = PlayerTransform.position - transform.position;
             difference.Normalize();

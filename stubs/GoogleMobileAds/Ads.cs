@@ -24,6 +24,7 @@ namespace GoogleMobileAds.Api
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
         public void LoadAd(AdRequest request) { loaded = true; }
         public bool IsLoaded() => loaded;
+        public void Destroy() { loaded = false; }
 
         public void Show()
         {

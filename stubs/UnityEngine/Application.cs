@@ -94,6 +94,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
+    // isLoaded is false while the scene is being unloaded.
+    public struct Scene
+    {
+        public bool isLoaded;
+    }
+
     public static class SceneManager
     {
         // Loads at the end of the frame; names match case-insensitively.

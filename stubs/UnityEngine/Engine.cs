@@ -25,6 +25,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
         static bool building;
+        internal static bool unloading;
         static float fixedTime;
 
         static bool InScene(GameObject g) => !g.destroyed && !g.transform.root.gameObject.isPrefab;
@@ -161,8 +162,10 @@ namespace UnityEngine
         {
             PendingScene = null;
             if (!Scenes.TryGetValue(name, out Action build)) { Console.WriteLine("ERROR no scene " + name); return; }
+            unloading = true;
             for (int pass = 0; pass < 3; pass++)
                 foreach (GameObject g in Live().Where(g => g.transform.parent is null && !g.keep)) DestroyNow(g);
+            unloading = false;
             pending.Clear();
             delayed.RemoveAll(d => d.obj.destroyed);
             touching.Clear();

@@ -60,6 +60,7 @@ namespace UnityEngine
         }
 
         public GameObject gameObject => this;
+        public SceneManagement.Scene scene => new SceneManagement.Scene { isLoaded = !Engine.unloading };
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 

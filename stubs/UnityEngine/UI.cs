@@ -43,6 +43,7 @@ namespace UnityEngine.UI
         {
             readonly List<Action> listeners = new List<Action>();
             public void AddListener(Action call) => listeners.Add(call);
+            public void RemoveAllListeners() => listeners.Clear();
             public void Invoke() { foreach (Action call in listeners.ToArray()) call(); }
         }
     }
