@@ -48,7 +48,7 @@ public class ManageMultiplayer : TNBehaviour
 	public int GameMode;//0-Co-op; 1-Elim
 	OfflineMultiplayerScript oms;
 
-	bool flag;
+	bool playersChanged;
 	bool runonce;
 	private int SyncedColorIndex;
 	private bool SyncedColorGreyscale;
@@ -76,7 +76,7 @@ public class ManageMultiplayer : TNBehaviour
 				// Destroyed or disabled players only set a flag here; the array is rebuilt below
 				// after the loop, not during it.
 				if(Each == null || !Each.activeSelf)
-					flag = true;
+					playersChanged = true;
 			}
 			if(TempLight != null)
 				Destroy(TempLight);
@@ -88,9 +88,9 @@ public class ManageMultiplayer : TNBehaviour
 				GameOver = true;
 			}
 		}
-		if(flag)
+		if(playersChanged)
 		{	AlivePlayerRefresh();
-			flag = false;
+			playersChanged = false;
 		}
 
 		foreach(GameObject Each in AlivePlayers)
@@ -215,7 +215,7 @@ public class ManageMultiplayer : TNBehaviour
 	{
 		Me = TNManager.isHosting;
 		
-		StartCoroutine (spawwnChecker ());
+		StartCoroutine (spawnChecker ());
 		
 		// Saved target means players who join later still receive this count increment.
 		tno.Send ("Cnt" , Target.OthersSaved);
@@ -259,13 +259,13 @@ public class ManageMultiplayer : TNBehaviour
 	}
 
 	[RFC]
-	public void SyncBgColor(int cs, bool gs)
+	public void SyncBgColor(int colorIndex, bool greyscale)
 	{
-		SyncedColorIndex = cs;
-		SyncedColorGreyscale = gs;
+		SyncedColorIndex = colorIndex;
+		SyncedColorGreyscale = greyscale;
 	}
 
-	IEnumerator spawwnChecker()
+	IEnumerator spawnChecker()
 	{
 		yield return new WaitForSeconds(0.2f);
 		// Each instance sends "Cnt" to the others saved, so PCount counts peers that have loaded;
@@ -279,7 +279,7 @@ public class ManageMultiplayer : TNBehaviour
 		}else
 		{
 			Debug.Log(PCount + " P/P " + TNManager.players.Count);
-			StartCoroutine(spawwnChecker());
+			StartCoroutine(spawnChecker());
 		}
 	}
 
@@ -380,23 +380,22 @@ public class ManageMultiplayer : TNBehaviour
 
 	public void CreatePlayer()
 	{
-		Vector3 rnd;
+		Vector3 spawnPos;
 		switch(TNManager.player.id)
 		{
-		case 1 : rnd = new Vector3(-2f , 2.6f , 0f); break;
-		case 2 : rnd = new Vector3(2f , 2.6f , 0f); break;
-		case 3 : rnd = new Vector3(0f , 2.6f , 0f); break;
-		default : rnd = new Vector3(Random.value - 0.5f , 2.6f , 0f); break;
+		case 1 : spawnPos = new Vector3(-2f , 2.6f , 0f); break;
+		case 2 : spawnPos = new Vector3(2f , 2.6f , 0f); break;
+		case 3 : spawnPos = new Vector3(0f , 2.6f , 0f); break;
+		default : spawnPos = new Vector3(Random.value - 0.5f , 2.6f , 0f); break;
 		}
-		TNManager.Instantiate(0 , "PlayerObject" , playerPrefab.name , false , rnd);
+		TNManager.Instantiate(0 , "PlayerObject" , playerPrefab.name , false , spawnPos);
 	}
 
 	[RCC]
 	static GameObject PlayerObject(GameObject prefab, Vector3 pos)
 	{
 		GameObject go = TNet.UnityTools.Instantiate(prefab);
-		Transform t = go.transform;
-		t.position = pos;
+		go.transform.position = pos;
 		return go;
 	}
 
@@ -477,8 +476,7 @@ public class ManageMultiplayer : TNBehaviour
 	static GameObject EnemyObject(GameObject prefab, Vector3 pos , Vector2 vel , Color col)
 	{
 		GameObject go = TNet.UnityTools.Instantiate(prefab);
-		Transform t = go.transform;
-		t.position = pos;
+		go.transform.position = pos;
 		go.GetComponent<Rigidbody2D>().velocity = vel;
 		go.GetComponent<SpriteRenderer>().color = col;
 		return go;
@@ -502,8 +500,7 @@ public class ManageMultiplayer : TNBehaviour
 	static GameObject EnemyObject2(GameObject prefab, Vector3 pos, Vector2 vel)
 	{
 		GameObject go = TNet.UnityTools.Instantiate(prefab);
-		Transform t = go.transform;
-		t.position = pos;
+		go.transform.position = pos;
 		go.GetComponent<Rigidbody2D>().velocity = vel;
 		return go;
 	}
@@ -534,8 +531,7 @@ public class ManageMultiplayer : TNBehaviour
 	static GameObject EnemyObject3(GameObject prefab, Vector3 pos , Vector2 vel)
 	{
 		GameObject go = TNet.UnityTools.Instantiate(prefab);
-		Transform t = go.transform;
-		t.position = pos;
+		go.transform.position = pos;
 		go.GetComponent<Rigidbody2D>().velocity = vel;
 		return go;
 	}
@@ -780,20 +776,20 @@ public class ManageMultiplayer : TNBehaviour
 
 	private void RefreshThemeBtn()
 	{
-		int idIdentifier = PlayerPrefs.GetInt("ThemeIndex" , -1);
+		int themeId = PlayerPrefs.GetInt("ThemeIndex" , -1);
 		// -1 means no stored theme; an index equal to CamColors.Length and anything above get
 		// their own fixed colours.
-		if(idIdentifier == -1)
+		if(themeId == -1)
 		{
 			ThemeBtnImg.color = Color.white;
 			ThemeBtnImg.sprite = RandomColorSprite;
-		}else if(idIdentifier < CamColors.Length)
+		}else if(themeId < CamColors.Length)
 		{
 			ThemeBtnImg.sprite = null;
-			ThemeBtnImg.color = new Color(CamColors[idIdentifier].CamColor_Fake.r, 
-			                              CamColors[idIdentifier].CamColor_Fake.g, 
-			                              CamColors[idIdentifier].CamColor_Fake.b , 1);
-		}else if(idIdentifier == CamColors.Length)
+			ThemeBtnImg.color = new Color(CamColors[themeId].CamColor_Fake.r, 
+			                              CamColors[themeId].CamColor_Fake.g, 
+			                              CamColors[themeId].CamColor_Fake.b , 1);
+		}else if(themeId == CamColors.Length)
 		{
 			ThemeBtnImg.sprite = null;
 			ThemeBtnImg.color = Color.black;
@@ -818,15 +814,14 @@ public class ManageMultiplayer : TNBehaviour
 	}
 	private void ThemeSetterAtStart()
 	{
-		int rnd = SyncedColorIndex;
-		Camera.main.backgroundColor = CamColors[rnd].CamColor;
+		Camera.main.backgroundColor = CamColors[SyncedColorIndex].CamColor;
 		foreach(GameObject Each in AlivePlayers)
 		{
-			Each.GetComponent<PlayerScript_Multiplayer>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[rnd].PlayerColor;
+			Each.GetComponent<PlayerScript_Multiplayer>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[SyncedColorIndex].PlayerColor;
 			// Z1Col is taken from the synced theme and later passed into every regular enemy
 			// spawn.
-			Z1Col = CamColors[rnd].Z1;
-			Each.GetComponent<PlayerScript_Multiplayer>().GlowInThis(CamColors[rnd].GlowInThis);
+			Z1Col = CamColors[SyncedColorIndex].Z1;
+			Each.GetComponent<PlayerScript_Multiplayer>().GlowInThis(CamColors[SyncedColorIndex].GlowInThis);
 		}
 		if(SyncedColorGreyscale)
 		{
@@ -883,8 +878,7 @@ public class ManageMultiplayer : TNBehaviour
 	static GameObject PickupObject(GameObject prefab , Vector3 pos , Vector2 vel)
 	{
 		GameObject go = TNet.UnityTools.Instantiate(prefab);
-		Transform t = go.transform;
-		t.position = pos;
+		go.transform.position = pos;
 		go.GetComponent<Rigidbody2D>().velocity = vel;
 		return go;
 	}
