@@ -48,10 +48,10 @@ public class NacromancerMultiplayer : TNBehaviour {
 	IEnumerator Summon(){
 		yield return new WaitForSeconds(SummonTime);
 
-		foreach (GameObject m in mouths){
+		foreach (GameObject mouth in mouths){
         // The velocity is ZV along each mouth's local right axis, so a mouth rotated 90 degrees
         // fires straight up.
-        TNManager.Instantiate(0, 12, zombie.name, false, m.transform.position, (Vector2)m.transform.right * ZV, Z1Col);
+        TNManager.Instantiate(0, 12, zombie.name, false, mouth.transform.position, (Vector2)mouth.transform.right * ZV, Z1Col);
 		}
 
 		StartCoroutine(Summon());
@@ -63,9 +63,8 @@ public class NacromancerMultiplayer : TNBehaviour {
 	/// </summary>
 	[RCC(12)]
     static GameObject EnemyObjectNacro(GameObject prefab, Vector3 pos, Vector2 vel, Color col){
-        GameObject go = UnityTools.Instantiate(prefab) as GameObject;
-        Transform t = go.transform;
-        t.position = pos;
+        GameObject go = UnityTools.Instantiate(prefab);
+        go.transform.position = pos;
 		go.GetComponent<Rigidbody2D>().velocity = vel;
 		go.GetComponent<SpriteRenderer>().color = col;
 

@@ -95,9 +95,9 @@ public class Pickup_Multiplayer : TNBehaviour {
 
 		foreach (var item in mng.AlivePlayers)
 		{
-			GameObject sh = Instantiate(Shield_Prefab, item.transform.position , Quaternion.identity);
-			sh.GetComponent<ShieldScript>().MultiplayerMode = true;
-			sh.GetComponent<ShieldScript>().Player = item;
+			GameObject shield = Instantiate(Shield_Prefab, item.transform.position , Quaternion.identity);
+			shield.GetComponent<ShieldScript>().MultiplayerMode = true;
+			shield.GetComponent<ShieldScript>().Player = item;
 		}
 	}
 

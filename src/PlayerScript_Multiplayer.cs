@@ -17,7 +17,7 @@ public class PlayerScript_Multiplayer : TNBehaviour {
 
 	private Vector3 offset;
 	private Vector3 ScreenBounds;
-	private bool OC;
+	private bool offsetTaken;
 
     private Rigidbody2D rb;
 	public GameObject PlayerMask;
@@ -171,9 +171,9 @@ public class PlayerScript_Multiplayer : TNBehaviour {
 		
 				// The offset is recorded only when a touch begins, so the player moves relative to
 				// it and does not jump under the finger.
-				if(!OC){
+				if(!offsetTaken){
 					offset =  mousePosition - transform.position;
-					OC = true;
+					offsetTaken = true;
 				}
 
 				Vector3 targetPosition = mousePosition - offset;
@@ -183,7 +183,7 @@ public class PlayerScript_Multiplayer : TNBehaviour {
 				// the gap in about a tenth of a second.
 				rb.velocity = (targetPosition - transform.position) * 10;
 			}else{
-				OC = false;
+				offsetTaken = false;
 				rb.velocity = Vector2.zero;
 			}
 		}
@@ -255,12 +255,12 @@ public class PlayerScript_Multiplayer : TNBehaviour {
         if (LastOne)
         {
             // Child 0 is moved to the "Dummy" object before Destroy, so it outlives the player.
-            Transform L = this.gameObject.transform.GetChild(0);
-			Transform n = GameObject.FindGameObjectWithTag("Dummy").transform;
+            Transform lightHolder = this.gameObject.transform.GetChild(0);
+			Transform dummy = GameObject.FindGameObjectWithTag("Dummy").transform;
 
-            L.SetParent(n);
-			n.GetComponent<GetCollidersOnScene_Script>().dl = dl;
-			n.GetComponent<GetCollidersOnScene_Script>().Auto_Refresh = true;
+            lightHolder.SetParent(dummy);
+			dummy.GetComponent<GetCollidersOnScene_Script>().dl = dl;
+			dummy.GetComponent<GetCollidersOnScene_Script>().Auto_Refresh = true;
         }
 
         Destroy(PlayerMask);
@@ -271,8 +271,8 @@ public class PlayerScript_Multiplayer : TNBehaviour {
     }
 
 	public void SetAllCollidersStatus(bool active){
-		Collider2D []s = GetComponents<Collider2D>();
-		foreach (var item in s)
+		Collider2D []colliders = GetComponents<Collider2D>();
+		foreach (var item in colliders)
 		{
 			item.enabled = active;
 		}
@@ -286,10 +286,7 @@ public class PlayerScript_Multiplayer : TNBehaviour {
     Vector3 getAccelerometer(Vector3 accelerator)
     {
         //Get the acceleration vector corrected by the calibration matrix.
-        Vector3 accel = this.calibrationMatrix.MultiplyVector(accelerator);
-
-        //Return the result that will replace the native Input.acceleration function.
-        return accel;
+        return this.calibrationMatrix.MultiplyVector(accelerator);
     }
 
     /// <summary>

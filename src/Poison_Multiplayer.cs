@@ -18,14 +18,14 @@ public class Poison_Multiplayer : TNBehaviour
     public float UPS;
     public bool reduce;
     Vector3 CorrectedPos;
-    Quaternion CorrectdRot;
+    Quaternion CorrectedRot;
     // Use this for initialization
     void Start()
     {
         Me = tno.isMine;
         // Remote copies stay where they appeared until the first sync.
         CorrectedPos = transform.position;
-        CorrectdRot = transform.rotation;
+        CorrectedRot = transform.rotation;
         if (Me)
         {
             rb = GetComponent<Rigidbody2D>();
@@ -75,7 +75,7 @@ public class Poison_Multiplayer : TNBehaviour
             // Remote copies close about twice deltaTime of the gap per frame, smoothing between
             // sync packets.
             transform.position = Vector3.Lerp(transform.position, CorrectedPos, Time.deltaTime * 2);
-            transform.rotation = Quaternion.Lerp(transform.rotation, CorrectdRot, Time.deltaTime * 2);
+            transform.rotation = Quaternion.Lerp(transform.rotation, CorrectedRot, Time.deltaTime * 2);
         }
 
 
@@ -107,7 +107,7 @@ public class Poison_Multiplayer : TNBehaviour
     {
 
         CorrectedPos = pos;
-        CorrectdRot = rot;
+        CorrectedRot = rot;
 
     }
     void FixedUpdate()

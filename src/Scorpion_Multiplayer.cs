@@ -94,8 +94,7 @@ public class Scorpion_Multiplayer : TNBehaviour
     private static GameObject EnemyObjectPoison(GameObject prefab, Vector3 pos, Vector2 vel, Vector3 PlayerPos)
     {
         GameObject go = UnityTools.Instantiate(prefab);
-        Transform trans = go.transform;
-        trans.position = pos;
+        go.transform.position = pos;
         go.GetComponent<Rigidbody2D>().velocity = vel;
         go.GetComponent<Poison_Multiplayer>().PlayerTransform = PlayerPos;
         return go;

@@ -13,7 +13,7 @@ public class StillObjectsSync : TNBehaviour
     public float UPS = 1;
     public float ttl;
     bool Connected;
-    bool pc;
+    bool prevConnected;
     public GameObject Cover;
     Rigidbody2D rb;
     bool Me;
@@ -21,7 +21,7 @@ public class StillObjectsSync : TNBehaviour
     void Start()
     {
         // Connected is still false here, so StartFunc runs on the first frame spent in a channel.
-        pc = Connected;
+        prevConnected = Connected;
     }
     private void StartFunc()
     {
@@ -47,11 +47,11 @@ public class StillObjectsSync : TNBehaviour
         if (TNManager.isInChannel)
         {
             Connected = true;
-            if (!pc)
+            if (!prevConnected)
             {
                 StartFunc();
                 // Latches so setup runs only once per session, even if the channel is later left.
-                pc = Connected;
+                prevConnected = Connected;
             }
         }
         else

@@ -60,7 +60,7 @@ public static class Tools
 
 public static class UnityTools
 {
-	public static GameObject Instantiate(GameObject prefab) => (GameObject)UnityEngine.Object.Instantiate(prefab);
+	public static GameObject Instantiate(GameObject prefab) => UnityEngine.Object.Instantiate(prefab);
 
 	public static float SpringLerp(float from, float to, float strength, float deltaTime) =>
 		from + (to - from) * (1f - (float)Math.Exp(-strength * deltaTime));
