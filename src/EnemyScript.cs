@@ -50,10 +50,10 @@ public class EnemyScript : MonoBehaviour {
 
             // Pickups must hold at least one prefab; with an empty array Random.Range returns 0
             // and indexing throws.
-            GameObject GIN = Instantiate (Pickups [Random.Range (0, Pickups.Length)], transform.position, Quaternion.identity);
+            GameObject pickup = Instantiate (Pickups [Random.Range (0, Pickups.Length)], transform.position, Quaternion.identity);
 
             // The pickup inherits the boss's current velocity so it keeps drifting with it.
-            GIN.GetComponent<Rigidbody2D> ().velocity = rb.velocity;
+            pickup.GetComponent<Rigidbody2D> ().velocity = rb.velocity;
 
         }
 

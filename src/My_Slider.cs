@@ -9,8 +9,8 @@ public class My_Slider : MonoBehaviour
 {
     // Use this for initialization
 
-    bool OC;
-    int neg;
+    bool offsetTaken;
+    int sign;
     Vector3 offset;
     Rigidbody rb;
     float nearestvalue;
@@ -61,61 +61,59 @@ public class My_Slider : MonoBehaviour
             mousePosition.z = 10; // Set this to be the distance you want the object to be placed in front of the camera.
             mousePosition = Camera.main.ScreenToWorldPoint(mousePosition);
 
-            if (!OC)
+            if (!offsetTaken)
             {
                 // Offset is captured on press so the slider keeps its grab point rather than
                 // jumping under the cursor.
                 offset = mousePosition - transform.position;
-                OC = true;
+                offsetTaken = true;
             }
 
 
 
             
-            Vector3 temp = mousePosition - offset;
-            temp = new Vector3(temp.x, 0, 0);
+            Vector3 targetPosition = mousePosition - offset;
+            targetPosition = new Vector3(targetPosition.x, 0, 0);
 
 
             // Velocity proportional to distance, gain 30, drives physics toward the cursor on the
             // x axis only.
-            rb.velocity = (temp - transform.position) * 30;
+            rb.velocity = (targetPosition - transform.position) * 30;
 
         }
         else
         {
-            OC = false;
+            offsetTaken = false;
         }
 
         if (transform.position.x < 0)
         {
-            neg = -1;
+            sign = -1;
         }
         else
         {
-            neg = 1;
+            sign = 1;
         }
 
 
-        // Snap, e.g. x = -3.4 and spacing 2: a=1, b=1.4 rounds up, giving -4.
-        float dec = Mathf.Abs(transform.position.x) / distInBetween;
-        int a = (int)dec;
-        float b = Mathf.Abs(transform.position.x) % distInBetween;
+        // Snap, e.g. x = -3.4 and spacing 2: slots=1, remainder=1.4 rounds up, giving -4.
+        int slots = (int)(Mathf.Abs(transform.position.x) / distInBetween);
+        float remainder = Mathf.Abs(transform.position.x) % distInBetween;
 
-        if (b < distInBetween / 2)
+        if (remainder < distInBetween / 2)
         {
-            nearestvalue = (a * distInBetween) * neg;
+            nearestvalue = (slots * distInBetween) * sign;
 
         }
         else
         {
-            nearestvalue = (a * distInBetween) * neg + distInBetween * neg;
+            nearestvalue = (slots * distInBetween) * sign + distInBetween * sign;
         }
         nearestvalue = Mathf.Clamp(nearestvalue, MinX, MaxX);
 
 
         // Slots lie at negative x, so x = -4 with spacing 2 gives index 2.
-        float tempindex = -nearestvalue / distInBetween;
-        SelectIndex = (int)tempindex;
+        SelectIndex = (int)(-nearestvalue / distInBetween);
 
         // Snapping waits until the slider is released and has slowed under MinVel.
         if (rb.velocity.magnitude < MinVel && !(Input.GetKey(KeyCode.Mouse0)))

@@ -31,7 +31,7 @@ public class NecromancerScript : MonoBehaviour
             GameObject temp = Instantiate(zombie, mouth.transform.position, Quaternion.identity);
             // Zombies fly along the mouth's right axis, so the spin sprays them in a rotating
             // pattern.
-            temp.GetComponent<Rigidbody2D>().velocity = (Vector2)mouth.transform.right * ZV;
+            temp.GetComponent<Rigidbody2D>().velocity = mouth.transform.right * ZV;
             // Colour is copied from the player through the spawner, so zombies match the player's
             // tint.
             temp.GetComponent<SpriteRenderer>().color = Z1Col;

@@ -22,7 +22,7 @@ public class PlayerScript : MonoBehaviour
     Vector3 offset;
     Vector3 ScreenBounds;
     public PlayerMods[] playerMods = null;
-    bool OC;
+    bool offsetTaken;
     Rigidbody2D rb;
     public GameObject Enemy;
     public GameObject Enemy2;
@@ -103,7 +103,7 @@ public class PlayerScript : MonoBehaviour
         if (Started && contSpawn)
         {
             Vector3 RandomPos = Random.insideUnitCircle.normalized * spawnDistance;
-            GameObject temp = (Instantiate(Enemy, transform.position + RandomPos, Quaternion.identity));
+            GameObject temp = Instantiate(Enemy, transform.position + RandomPos, Quaternion.identity);
             // Speed grows with spawnDistance because the offset is not normalized.
             temp.GetComponent<Rigidbody2D>().velocity = (transform.position - temp.transform.position) * EnemySpeed;
             temp.GetComponent<SpriteRenderer>().color = Z1Col;
@@ -127,7 +127,7 @@ public class PlayerScript : MonoBehaviour
         if (contSpawn2)
         {
             Vector3 RandomPos = Random.insideUnitCircle.normalized * spawnDistance;
-            GameObject temp = (Instantiate(Enemy2, transform.position + RandomPos, Quaternion.identity));
+            GameObject temp = Instantiate(Enemy2, transform.position + RandomPos, Quaternion.identity);
             // Second wave is 1.5 times faster and keeps default colour; it only pauses while
             // contSpawn2 is false.
             temp.GetComponent<Rigidbody2D>().velocity = (transform.position - temp.transform.position) * EnemySpeed * 1.5f;
@@ -150,8 +150,7 @@ public class PlayerScript : MonoBehaviour
     Vector3 getAccelerometer(Vector3 accelerator)
     {
 
-        Vector3 accel = calibrationMatrix.MultiplyVector(accelerator);
-        return accel;
+        return calibrationMatrix.MultiplyVector(accelerator);
     }
 
     void FixedUpdate()
@@ -188,25 +187,25 @@ public class PlayerScript : MonoBehaviour
               }
 
 
-              if (!OC)
+              if (!offsetTaken)
               {
                   offset = mousePosition - transform.position;
-                  OC = true;
+                  offsetTaken = true;
               }
 
 
 
-              Vector3 temp = mousePosition - offset;
+              Vector3 targetPosition = mousePosition - offset;
 
 
 
               // Releasing the button zeroes velocity, so touch control stops dead instead of
               // drifting.
-              rb.velocity = (temp - transform.position) * 10;
+              rb.velocity = (targetPosition - transform.position) * 10;
           }
           else
           {
-              OC = false;
+              offsetTaken = false;
               rb.velocity = Vector2.zero;
           }
       }
@@ -262,7 +261,7 @@ public class PlayerScript : MonoBehaviour
             Vector3 RandomPos = Random.insideUnitCircle.normalized * spawnDistance;
             int index = Random.Range(0, Enemy3.Length);
             bossSpawnCount++;
-            GameObject temp = (Instantiate(Enemy3[index], transform.position + RandomPos, Quaternion.identity));
+            GameObject temp = Instantiate(Enemy3[index], transform.position + RandomPos, Quaternion.identity);
             switch (index)
             {
                 // Index 0 is treated as the necromancer and gets the player tint; index 1 also
@@ -298,7 +297,7 @@ public class PlayerScript : MonoBehaviour
     {
         // Pickups drift in at half enemy speed, every 15 to 20 seconds.
         Vector3 RandomPos = Random.insideUnitCircle.normalized * spawnDistance;
-        GameObject temp = (Instantiate(Pickups[Random.Range(0, Pickups.Length)], transform.position + RandomPos, Quaternion.identity));
+        GameObject temp = Instantiate(Pickups[Random.Range(0, Pickups.Length)], transform.position + RandomPos, Quaternion.identity);
         temp.GetComponent<Rigidbody2D>().velocity = (transform.position - temp.transform.position) * EnemySpeed / 2;
         yield return new WaitForSeconds(Random.value * 5 + 15f);
         StartCoroutine(SpawnPickup());

@@ -38,12 +38,12 @@ public class ScorpionScript : MonoBehaviour {
 
 		if (GetComponent<SpriteRenderer>().isVisible) {
 			foreach (GameObject Mouth in mouths) {
-				GameObject poi = Instantiate (Poison, Mouth.transform.position, Quaternion.identity) as GameObject;
+				GameObject poison = Instantiate (Poison, Mouth.transform.position, Quaternion.identity);
                 // Each mouth's local up axis sets the spit direction, and ZV sets the speed.
-                poi.GetComponent<Rigidbody2D>().velocity = Mouth.transform.up * ZV;
+                poison.GetComponent<Rigidbody2D>().velocity = Mouth.transform.up * ZV;
                 if (PlayerTransform != null)
                 {
-                    poi.GetComponent<PoisonScript>().PlayerTransform = PlayerTransform;
+                    poison.GetComponent<PoisonScript>().PlayerTransform = PlayerTransform;
                 }
 			}
 		}
@@ -72,8 +72,8 @@ public class ScorpionScript : MonoBehaviour {
 		// Drops one random pickup that carries this body's velocity, unless its scene is closing.
 		// Pickups must not be empty.
 		if (!gameObject.scene.isLoaded) return;
-		GameObject Pic = Instantiate (Pickups [Random.Range (0, Pickups.Length)], transform.position, Quaternion.identity) as GameObject;
-		Pic.GetComponent<Rigidbody2D> ().velocity = rb.velocity;
+		GameObject pickup = Instantiate (Pickups [Random.Range (0, Pickups.Length)], transform.position, Quaternion.identity);
+		pickup.GetComponent<Rigidbody2D> ().velocity = rb.velocity;
 	}
 
 
