@@ -26,10 +26,9 @@ public class AdsManager_MY : MonoBehaviour {
 	}
 	
 	public void LoadAnAd() {
-		string adUnitId = AdId;
 		// Reads AdId at each load, so a changed AdId applies from the next load.
 		if (interstitial != null) interstitial.Destroy();
-		interstitial = new InterstitialAd(adUnitId);
+		interstitial = new InterstitialAd(AdId);
 		
 		AdRequest request = new AdRequest.Builder()
 			.AddTestDevice("SIMULATOR")       // Simulator.

@@ -20,14 +20,14 @@ public class LocalNotificationHandler : MonoBehaviour {
         // Counts game launches; the first launch is the value 1.
         PlayerPrefs.SetInt ("GameNo_New", PlayerPrefs.GetInt ("GameNo_New", 0) + 1);
 
-        DateTime N_T_DT;
+        DateTime nextGiftTime;
 
         // A missing key falls back to a far-future date, so on first launch the gift is not yet
         // due; a failed parse leaves DateTime.MinValue, which makes it due. The invariant culture
         // reads the default and the stored time alike on every device.
-        DateTime.TryParse (PlayerPrefs.GetString ("NextGift_DateTime", "3/12/2217 10:17:03 PM"), CultureInfo.InvariantCulture, DateTimeStyles.None, out N_T_DT);
+        DateTime.TryParse (PlayerPrefs.GetString ("NextGift_DateTime", "3/12/2217 10:17:03 PM"), CultureInfo.InvariantCulture, DateTimeStyles.None, out nextGiftTime);
 
-        if (DateTime.Now > N_T_DT) {
+        if (DateTime.Now > nextGiftTime) {
 
             ComeBack.SetActive (true);
 
@@ -60,13 +60,11 @@ public class LocalNotificationHandler : MonoBehaviour {
 
         sendNotificationFinal ();
 
-        DateTime D1 = System.DateTime.Now;
-
         // Stores the next gift time 23 hours ahead, matching the notification delay; stored with
         // the invariant culture's format.
-        DateTime D2 = D1 + TimeSpan.FromHours (23);
+        DateTime nextGiftTime = DateTime.Now + TimeSpan.FromHours (23);
 
-        PlayerPrefs.SetString ("NextGift_DateTime", D2.ToString (CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString ("NextGift_DateTime", nextGiftTime.ToString (CultureInfo.InvariantCulture));
 
     }
 
@@ -75,11 +73,11 @@ public class LocalNotificationHandler : MonoBehaviour {
         // Clears earlier reminders so only one pending gift notification exists.
         NotificationManager.CancelAll ();
 
-        bool sound = PlayerPrefs.GetInt ("Notif_Sound", 1) == 1 ? true : false;
+        bool sound = PlayerPrefs.GetInt ("Notif_Sound", 1) == 1;
 
-        bool vib = PlayerPrefs.GetInt ("Notif_Vib", 1) == 1 ? true : false;
+        bool vib = PlayerPrefs.GetInt ("Notif_Vib", 1) == 1;
 
-        bool sound2 = PlayerPrefs.GetInt ("Notif_Enabled", 1) == 1 ? true : false;
+        bool notifEnabled = PlayerPrefs.GetInt ("Notif_Enabled", 1) == 1;
 
         var notificationParams = new NotificationParams
 
@@ -111,7 +109,7 @@ public class LocalNotificationHandler : MonoBehaviour {
 
         // Notif_Enabled gates sending entirely; sound and vibration flags only shape the
         // notification.
-        if (sound2)
+        if (notifEnabled)
 
         {
 

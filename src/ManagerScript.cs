@@ -805,12 +805,12 @@ public class ManagerScript : MonoBehaviour
         }
     }
 
-    void notificationIcons(bool S, bool V, bool Enabl)
+    void notificationIcons(bool sound, bool vib, bool notifEnabled)
     {
-        if (Enabl)
+        if (notifEnabled)
         {
             notifBtnTxt.color = EnabledColor;
-            if (S)
+            if (sound)
             {
                 Snd_Icon.SetActive(true);
                 Snd_Icon_Crossed.SetActive(false);
@@ -820,7 +820,7 @@ public class ManagerScript : MonoBehaviour
                 Snd_Icon.SetActive(false);
                 Snd_Icon_Crossed.SetActive(true);
             }
-            if (V)
+            if (vib)
             {
                 Vib_Icon.SetActive(true);
                 Vib_Icon_Crossed.SetActive(false);

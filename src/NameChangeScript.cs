@@ -35,8 +35,7 @@ public class NameChangeScript : MonoBehaviour {
 	/// Waits 0.35 seconds so the fader's fade-in can play before the scene changes.
 	/// </summary>
 	IEnumerator RplayWait(string LoadLevelName){
-        GameObject Fader = GameObject.Find("Fader");
-        Fader.GetComponent<Animator>().SetBool("FI",true);
+        GameObject.Find("Fader").GetComponent<Animator>().SetBool("FI",true);
 
 		yield return new WaitForSeconds(0.35f);
 

@@ -160,12 +160,12 @@ public class OfflineMultiplayerScript : TNEventReceiver {
 	void ConnectedPlayerNamesRefresh(){
 		if(TNManager.isInChannel){
 			// TNManager.players leaves out the local player, so the local name goes first.
-			string _text = TNManager.player.name;
+			string names = TNManager.player.name;
 			foreach (Player player in TNManager.players){
-				_text = _text +"\n"+ player.name;
+				names = names +"\n"+ player.name;
 			}
 
-			PlayerListDisplay.text = _text;
+			PlayerListDisplay.text = names;
 		}
 	}
 
@@ -211,9 +211,9 @@ public class OfflineMultiplayerScript : TNEventReceiver {
 
 		if (list.size > 0)
 		{
-			ServerList.Entry ser = list[0];
+			ServerList.Entry server = list[0];
 			// Always joins the first discovered server, the same entry the Update check looked at.
-			TNManager.Connect(ser.internalAddress, ser.internalAddress);
+			TNManager.Connect(server.internalAddress, server.internalAddress);
             ConnectionPanel.GetComponent<Animator>().SetTrigger("ConnectionDone");
 		}
 	}
@@ -281,8 +281,7 @@ public class OfflineMultiplayerScript : TNEventReceiver {
 			TNServerInstance.serverName = "ServerClosed";
 			ServerOpen = false;
 
-        GameObject Fader = GameObject.Find("Fader");
-        Fader.GetComponent<Animator>().SetBool("FI", true);
+        GameObject.Find("Fader").GetComponent<Animator>().SetBool("FI", true);
 
 			Debug.Log("Server Closed");
 

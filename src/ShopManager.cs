@@ -26,7 +26,7 @@ public class ShopManager : MonoBehaviour {
 
     AdsManager_MY AdsMgr;
 
-    int r;
+    int backgroundIndex;
 
     public Text TipText;
 
@@ -45,7 +45,7 @@ public class ShopManager : MonoBehaviour {
 
         // The same index reads both arrays, so LightBackgrounds must be at least as long as
         // DarkBackgrounds.
-        r = UnityEngine.Random.Range(0, DarkBackgrounds.Length);
+        backgroundIndex = UnityEngine.Random.Range(0, DarkBackgrounds.Length);
         my_slider = slider.GetComponent<My_Slider>();
 
         updateStore();
@@ -57,7 +57,7 @@ public class ShopManager : MonoBehaviour {
     public void _Btn_StoreThemeSwitch()
     {
         DarkTheme = !DarkTheme;
-        r = UnityEngine.Random.Range(0, DarkBackgrounds.Length);
+        backgroundIndex = UnityEngine.Random.Range(0, DarkBackgrounds.Length);
     }
 
     void Update()
@@ -75,14 +75,14 @@ public class ShopManager : MonoBehaviour {
             ThemeSwitcher_In.color = Color.Lerp(ThemeSwitcher_In.color, LightTitle, lerpSpeed);
 
 
-            Camera.main.backgroundColor = Color.Lerp(Camera.main.backgroundColor, DarkBackgrounds[r], lerpSpeed);
+            Camera.main.backgroundColor = Color.Lerp(Camera.main.backgroundColor, DarkBackgrounds[backgroundIndex], lerpSpeed);
             for (int k = 0; k < Holder.transform.childCount; k++)
             {
-                SpriteRenderer a1 = Holder.transform.GetChild(k).GetComponent<SpriteRenderer>();
-                a1.color = Color.Lerp(a1.color, DarkPlayer, lerpSpeed);
+                SpriteRenderer skin = Holder.transform.GetChild(k).GetComponent<SpriteRenderer>();
+                skin.color = Color.Lerp(skin.color, DarkPlayer, lerpSpeed);
                 // Each Holder child needs a second child that carries the glow sprite.
-                SpriteRenderer a2 = Holder.transform.GetChild(k).GetChild(1).GetComponent<SpriteRenderer>();
-                a2.color = Color.Lerp(a2.color, GlowColor, lerpSpeed);
+                SpriteRenderer glow = Holder.transform.GetChild(k).GetChild(1).GetComponent<SpriteRenderer>();
+                glow.color = Color.Lerp(glow.color, GlowColor, lerpSpeed);
             }
         }
         else
@@ -97,13 +97,13 @@ public class ShopManager : MonoBehaviour {
 
 
 
-            Camera.main.backgroundColor = Color.Lerp(Camera.main.backgroundColor, LightBackgrounds[r], lerpSpeed);
+            Camera.main.backgroundColor = Color.Lerp(Camera.main.backgroundColor, LightBackgrounds[backgroundIndex], lerpSpeed);
             for (int k = 0; k < Holder.transform.childCount; k++)
             {
-                SpriteRenderer a1 = Holder.transform.GetChild(k).GetComponent<SpriteRenderer>();
-                a1.color = Color.Lerp(a1.color, LightPlayer, lerpSpeed);
-                SpriteRenderer a2 = Holder.transform.GetChild(k).GetChild(1).GetComponent<SpriteRenderer>();
-                a2.color = Color.Lerp(a2.color, Color.clear, lerpSpeed);
+                SpriteRenderer skin = Holder.transform.GetChild(k).GetComponent<SpriteRenderer>();
+                skin.color = Color.Lerp(skin.color, LightPlayer, lerpSpeed);
+                SpriteRenderer glow = Holder.transform.GetChild(k).GetChild(1).GetComponent<SpriteRenderer>();
+                glow.color = Color.Lerp(glow.color, Color.clear, lerpSpeed);
             }
         }
 
@@ -144,13 +144,13 @@ public class ShopManager : MonoBehaviour {
 
     public void _Btn_Select()
     {
-        int mny = PlayerPrefs.GetInt("Money", 0);
+        int money = PlayerPrefs.GetInt("Money", 0);
         // Buying only unlocks the skin. Selecting it takes a second press.
-        if (PlayerPrefs.GetInt("Unlockable_" + my_slider.SelectIndex) == 0 && mny >= ItemAmount)
+        if (PlayerPrefs.GetInt("Unlockable_" + my_slider.SelectIndex) == 0 && money >= ItemAmount)
         {
-            mny -= ItemAmount;
+            money -= ItemAmount;
             PlayerPrefs.SetInt("Unlockable_" + my_slider.SelectIndex, 1);
-            PlayerPrefs.SetInt("Money", mny);
+            PlayerPrefs.SetInt("Money", money);
         }
         else if (PlayerPrefs.GetInt("Unlockable_" + my_slider.SelectIndex) == 1)
         {
