@@ -1,5 +1,5 @@
-// Jobs 4, 5, 8, 9, 10, 11 and 14: settings, sound, ads and remote config, leaderboards, first run and
-// prompts, the daily gift notification and the player name.
+// Settings, sound, ads and remote config, leaderboards, first run and prompts, the daily gift
+// notification and the player name.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 15 (multiplayer lobby) and 16 (multiplayer match): this process hosts, a second example process on
+// The multiplayer lobby and match: this process hosts, a second example process on
 // loopback plays the other player; then the rules they rest on.
 using System;
 using System.Diagnostics;
@@ -104,7 +104,7 @@ public class MultiplayerTests : Play, IDisposable
     }
 
     [Fact]
-    public void Job15_HostFindJoinAndGoToTheMatch()
+    public void HostFindJoinAndGoToTheMatch()
     {
         Lobby();
         Assert.Equal("Joiny\\nHosty", SeenText("PlayerListDisplay"));
@@ -115,7 +115,7 @@ public class MultiplayerTests : Play, IDisposable
     }
 
     [Fact]
-    public void Job16_CoopMatchOnBothScreens()
+    public void CoopMatchOnBothScreens()
     {
         Lobby();
         ToMatch();

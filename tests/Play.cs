@@ -1,4 +1,4 @@
-// Shared by the job tests: a fresh world, PlayerPrefs in a temporary file, the host's commands stepping
+// Shared by the tests: a fresh world, PlayerPrefs in a temporary file, the host's commands stepping
 // frames directly, what the game printed, and the remote config served on loopback.
 using System;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// Jobs 1, 2, 3, 6, 7 and 17: the single-player runs, steering, pickups, hazards and music.
+// The single-player runs, steering, pickups, hazards and music.
 using System.Linq;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;

@@ -1,4 +1,4 @@
-// Jobs 12 and 13: the skin shop and free money.
+// The skin shop and free money.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
