@@ -131,16 +131,16 @@ public class ManagerScript : MonoBehaviour
             Destroy(UserOpenionObj);
         }
 
-        GameObject PlayerScriptRef = GameObject.Find("Player");
+        GameObject playerObj = GameObject.Find("Player");
         // A ThemeIndex of -1 means random: a theme is picked each game. Stored values from 0 to
         // CamColors.Length + 1 are handled in the else branch below.
         if (PlayerPrefs.GetInt("ThemeIndex", -1) == -1)
         {
             int RndTheme = UnityEngine.Random.Range(0, CamColors.Length);
             Camera.main.backgroundColor = CamColors[RndTheme].CamColor;
-            PlayerScriptRef.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[RndTheme].PlayerColor;
-            PlayerScriptRef.GetComponent<PlayerScript>().Z1Col = CamColors[RndTheme].Z1;
-            PlayerScriptRef.GetComponent<PlayerScript>().glow = CamColors[RndTheme].GlowInThis;
+            playerObj.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[RndTheme].PlayerColor;
+            playerObj.GetComponent<PlayerScript>().Z1Col = CamColors[RndTheme].Z1;
+            playerObj.GetComponent<PlayerScript>().glow = CamColors[RndTheme].GlowInThis;
 
             // After ten games, a random theme is shown in grayscale with a chance of one in
             // CamColors.Length. For example, with 5 themes the chance is 1 in 5.
@@ -160,9 +160,9 @@ public class ManagerScript : MonoBehaviour
             if (MyTheme < CamColors.Length)
             {
                 Camera.main.backgroundColor = CamColors[MyTheme].CamColor;
-                PlayerScriptRef.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[MyTheme].PlayerColor;
-                PlayerScriptRef.GetComponent<PlayerScript>().Z1Col = CamColors[MyTheme].Z1;
-                PlayerScriptRef.GetComponent<PlayerScript>().glow = CamColors[MyTheme].GlowInThis;
+                playerObj.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[MyTheme].PlayerColor;
+                playerObj.GetComponent<PlayerScript>().Z1Col = CamColors[MyTheme].Z1;
+                playerObj.GetComponent<PlayerScript>().glow = CamColors[MyTheme].GlowInThis;
             }
             // One past the end means theme 3 in grayscale, so CamColors must hold at least 4
             // entries. Two past the end means theme 0 in grayscale. With 5 themes, index 5 gives
@@ -170,18 +170,18 @@ public class ManagerScript : MonoBehaviour
             if (MyTheme == CamColors.Length)
             {
                 Camera.main.backgroundColor = CamColors[3].CamColor;
-                PlayerScriptRef.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[3].PlayerColor;
-                PlayerScriptRef.GetComponent<PlayerScript>().Z1Col = CamColors[3].Z1;
-                PlayerScriptRef.GetComponent<PlayerScript>().glow = CamColors[3].GlowInThis;
+                playerObj.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[3].PlayerColor;
+                playerObj.GetComponent<PlayerScript>().Z1Col = CamColors[3].Z1;
+                playerObj.GetComponent<PlayerScript>().glow = CamColors[3].GlowInThis;
                 Camera.main.GetComponent<Grayscale>().enabled = true;
             }
             else if (MyTheme > CamColors.Length)
             {
                 {
                     Camera.main.backgroundColor = CamColors[0].CamColor;
-                    PlayerScriptRef.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[0].PlayerColor;
-                    PlayerScriptRef.GetComponent<PlayerScript>().Z1Col = CamColors[0].Z1;
-                    PlayerScriptRef.GetComponent<PlayerScript>().glow = CamColors[0].GlowInThis;
+                    playerObj.GetComponent<PlayerScript>().PlayerMask.GetComponent<SpriteRenderer>().color = CamColors[0].PlayerColor;
+                    playerObj.GetComponent<PlayerScript>().Z1Col = CamColors[0].Z1;
+                    playerObj.GetComponent<PlayerScript>().glow = CamColors[0].GlowInThis;
                     Camera.main.GetComponent<Grayscale>().enabled = true;
                 }
             }
